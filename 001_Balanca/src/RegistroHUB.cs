@@ -1,0 +1,30 @@
+using System;
+using Xamarin.Forms;
+
+namespace Balanca
+{
+    public class RegistroHUB
+    {
+        public string deviceID { get; set; }
+        public string regKeyERP { get; set; }
+        public string deviceSerial;
+        public string logo { get; set; }
+        public int cdEmpresa { get; set; }
+
+        /// <summary>
+        /// Builds the registration from saved preferences; regKeyERP and logo are left unset.
+        /// </summary>
+        public static RegistroHUB createFromPreferenciasLocais()
+        {
+            var gerenciadorPreferencias = Xamarin.Forms.DependencyService.Get<iPreferenciasLocais>();
+
+            RegistroHUB reg = new RegistroHUB {
+                deviceSerial = gerenciadorPreferencias.obtemPreferencia("DEV_SERIAL_IMEI", ""),
+                deviceID = gerenciadorPreferencias.obtemPreferencia("DEV_USER_ID", ""),
+                cdEmpresa = Int32.Parse(gerenciadorPreferencias.obtemPreferencia("CD_EMPR", "262"))
+            };
+
+            return reg;
+        }
+    }
+}

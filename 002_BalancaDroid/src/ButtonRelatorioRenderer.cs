@@ -1,0 +1,22 @@
+using Android.Widget;
+using Balanca;
+using Balanca.Droid;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(ButtonRelatorioOperation), typeof(ButtonRelatorioRenderer))]
+namespace Balanca.Droid {
+	public class ButtonRelatorioRenderer : ButtonRenderer {
+
+		protected override void OnElementChanged(ElementChangedEventArgs<Button> e) {
+			base.OnElementChanged(e);
+
+			if (Control == null) {
+				return;
+			}
+
+			ButtonRelatorioOperation button = (ButtonRelatorioOperation)e.NewElement;
+			Control.SetBackgroundResource( (button.tipoBotao == TipoBotao.inicio) ? Resource.Drawable.stockReportBlue : Resource.Drawable.stockReportRed );
+		}
+	}
+}
