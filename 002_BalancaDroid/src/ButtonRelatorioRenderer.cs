@@ -8,7 +8,7 @@ using Xamarin.Forms.Platform.Android;
 namespace Balanca.Droid {
 	public class ButtonRelatorioRenderer : ButtonRenderer {
 
-		protected override void OnElementChanged(ElementChangedEventArgs<Button> e) {
+		protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Button> e) {
 			base.OnElementChanged(e);
 
 			if (Control == null) {
@@ -16,7 +16,7 @@ namespace Balanca.Droid {
 			}
 
 			ButtonRelatorioOperation button = (ButtonRelatorioOperation)e.NewElement;
-			Control.SetBackgroundResource( (button.tipoBotao == TipoBotao.inicio) ? Resource.Drawable.stockReportBlue : Resource.Drawable.stockReportRed );
+			Control.SetBackgroundResource( (button.tipoBotao == TipoBotao.Download) ? Resource.Drawable.stockReportBlue : Resource.Drawable.stockReportRed );
 		}
 	}
 }

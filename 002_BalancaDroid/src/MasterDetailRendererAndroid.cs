@@ -5,6 +5,7 @@ using Android.Views;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using Balanca;
 using Balanca.DependencyServices;
 using Balanca.Droid;
 
