@@ -53,7 +53,7 @@ namespace Balanca
         {
                         
             // Replacing MainPage drops the navigation stack, so back cannot return to login.
-            MainPage = new HomeMaster(this);
+            MainPage = new NavigationPage(new HomeMaster(this));
         }
                
 

@@ -13,6 +13,7 @@ using System.Xml.Serialization;
 using Balanca.Droid.wsHub;
 using System.Collections.Generic;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Balanca.Droid.ControleArquivoAndroid))]
 namespace Balanca.Droid
 {
     public class ControleArquivoAndroid : iControleArquivo

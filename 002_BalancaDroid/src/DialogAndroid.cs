@@ -5,6 +5,7 @@ using Balanca.Resx;
 using Xamarin.Forms;
 using Android.Content;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Balanca.Droid.DialogAndroid))]
 namespace Balanca.Droid
 {
     public class DialogAndroid : iDialog

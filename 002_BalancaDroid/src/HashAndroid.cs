@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Balanca;
 using System.Security.Cryptography;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Balanca.Droid.HashAndroid))]
 namespace Balanca.Droid
 {
     class HashAndroid : iHash

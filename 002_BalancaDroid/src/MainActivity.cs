@@ -10,7 +10,7 @@ using Xamarin.Forms.Platform.Android;
 
 namespace Balanca.Droid
 {
-     [Activity(Label = "Balanca.Droid", Icon = "@drawable/icon", MainLauncher = false, ScreenOrientation = ScreenOrientation.Portrait)]
+     [Activity(Label = "Balanca.Droid", Icon = "@drawable/icon", MainLauncher = true, ScreenOrientation = ScreenOrientation.Portrait)]
     public class MainActivity : FormsApplicationActivity
 
     {

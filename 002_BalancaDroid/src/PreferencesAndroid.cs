@@ -4,6 +4,7 @@ using Android.Content;
 using Android.App;
 using Balanca.DependencyServices;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Balanca.Droid.PreferencesAndroid))]
 namespace Balanca.Droid
 {
     public class PreferencesAndroid : iPreferenciasLocais

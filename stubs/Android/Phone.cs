@@ -98,7 +98,7 @@ public static class Phone
 				action();
 				Render();
 			}
-			catch (Exception e)
+			catch (Exception e) when (!(e is ThreadAbortException))
 			{
 				Console.WriteLine("CRASH " + Describe(e));
 			}
@@ -122,6 +122,8 @@ public static class Phone
 			Thread.Sleep(100);
 			idle = pending == 0 ? idle + 1 : 0;
 		}
+		if (closed)
+			return;
 		var printed = new ManualResetEventSlim();
 		Post(() => { Print(); printed.Set(); });
 		printed.Wait();
@@ -144,10 +146,12 @@ public static class Phone
 	static IEnumerable<Element> Elements(Element element)
 	{
 		yield return element;
+		if (element is Cell)
+			yield break;
 		IEnumerable<Element> children = element is ListView list
 			? list.TemplatedItems.Cast<Element>()
 			: ((IElementController)element).LogicalChildren;
-		foreach (Element child in children.ToList())
+		foreach (Element child in children.Where(c => !(c is Page)).ToList())
 			foreach (Element inner in Elements(child))
 				yield return inner;
 	}
@@ -200,8 +204,8 @@ public static class Phone
 						+ (button.ImageSource == null ? "" : $" [image {Source(button.ImageSource)}]")
 						+ (background == 0 ? "" : " background " + Drawable(background)));
 					break;
-				case Cell cell when cell.Parent is ListView:
-					Console.WriteLine("[item]");
+				case Cell cell:
+					Console.WriteLine("[item] " + string.Join(" ", ((IElementController)cell).LogicalChildren.SelectMany(Elements).OfType<Label>().Select(l => l.Text)));
 					break;
 			}
 		}
@@ -268,7 +272,7 @@ public static class Phone
 		ToolbarItem item = visible.OfType<Page>().SelectMany(p => p.ToolbarItems).FirstOrDefault(i => Is(i.Text, text));
 		Button button = visible.OfType<Button>().FirstOrDefault(b => Is(b.Text, text) && b.IsEnabled);
 		ListView list = visible.OfType<ListView>().FirstOrDefault();
-		Cell cell = list?.TemplatedItems.FirstOrDefault(c => Elements(c).OfType<Label>().Any(l => Is(l.Text, text)));
+		Cell cell = list?.TemplatedItems.FirstOrDefault(c => ((IElementController)c).LogicalChildren.SelectMany(Elements).OfType<Label>().Any(l => Is(l.Text, text)));
 		if (item != null)
 			((IMenuItemController)item).Activate();
 		else if (button != null)
