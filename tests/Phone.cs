@@ -41,16 +41,23 @@ namespace Balanca.Tests
 			XElement.Load(PreferencesFile).Elements().FirstOrDefault(e => (string)e.Attribute("name") == name)?.Value;
 
 		/// <summary>What the phone showed: at start, then after each command.</summary>
-		public string[] Run(params string[] commands)
+		public string[] Run(params string[] commands) => Run(null, commands);
+
+		/// <summary>The same, with something done on the phone's storage once the app shows its first page.</summary>
+		public string[] Run(Action started, params string[] commands)
 		{
 			var start = new ProcessStartInfo("mono", $"\"{bin}/Phone.exe\" \"{bin}/BalancaDroid.dll\" \"{Folder}\"") {
 				UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
 			};
 			using (Process phone = Process.Start(start))
 			{
+				string shown = "", line;
+				while (!string.IsNullOrEmpty(line = phone.StandardOutput.ReadLine()))
+					shown += line + "\n";
+				started?.Invoke();
 				phone.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
 				phone.StandardInput.Close();
-				string shown = phone.StandardOutput.ReadToEnd();
+				shown += phone.StandardOutput.ReadToEnd();
 				phone.WaitForExit();
 				return shown.Split(new[] { "\n$ " }, StringSplitOptions.None);
 			}

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using Android.App;
 using Android.Content.PM;
+using Balanca.Droid.wsHub;
+using Balanca.Model;
 
 [assembly: Xamarin.Forms.Dependency(typeof(Balanca.Droid.WSAndroid))]
 namespace Balanca.Droid
@@ -16,16 +20,79 @@ namespace Balanca.Droid
         public event EventHandler onConfigurationSucceded;
         public event EventHandler onRegistroCompleted;
 
+        private WS_DratevikHub wsHub;
+
+
+        /// <summary>
+        /// Points the proxy at the server URL; a malformed one throws a FormatException here.
+        /// </summary>
+        private WS_DratevikHub initializeWS()
+        {
+            string url = new Uri(Constantes.SERVER_URL_VALUE).AbsoluteUri;
+            if (wsHub == null)
+            {
+                wsHub = new WS_DratevikHub() { Timeout = Constantes.timeout };
+                wsHub.RegistraDispositivoCompleted += registroCompletado;
+                wsHub.GetUsuariosCompleted += usuariosCompletado;
+            }
+            wsHub.Url = url;
+            return wsHub;
+        }
+
 
         public void configureDevice(string nomeDispositivo, int cdEmpresa)
         {
-            throw new NotImplementedException();
+            initializeWS().RegistraDispositivoAsync(nomeDispositivo, cdEmpresa);
+        }
+
+
+        private void registroCompletado(object sender, RegistraDispositivoCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                onConfigurationError?.Invoke(e.Error, e);
+                return;
+            }
+
+            salvaLogo(e.Result.logo);
+            onRegistroCompleted?.Invoke(this, new ConfigArgs { dados = e.Result });
+            getUsers(e.Result);
+        }
+
+
+        /// <summary>
+        /// The company's logo goes to the app's private files, where the login page reads it.
+        /// </summary>
+        private void salvaLogo(string logo)
+        {
+            if (string.IsNullOrEmpty(logo))
+            {
+                return;
+            }
+
+            string caminho = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Constantes.logo);
+            File.WriteAllBytes(caminho, Convert.FromBase64String(logo));
+            Xamarin.Forms.DependencyService.Get<iPreferenciasLocais>().salvaPreferencia(Constantes.URL_IMAGE, caminho);
         }
 
 
         public void getUsers(RegistroHUB dados)
         {
-            throw new NotImplementedException();
+            initializeWS().GetUsuariosAsync(dados);
+        }
+
+
+        private void usuariosCompletado(object sender, GetUsuariosCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                onGetUserError?.Invoke(e.Error, e);
+                return;
+            }
+
+            List<Usuario> usuarios = new List<Usuario>(e.Result);
+            Xamarin.Forms.DependencyService.Get<iControleArquivo>().salvaUsuariosEmArquivo(usuarios);
+            onConfigurationSucceded?.Invoke(this, new ConfigArgs { usuarios = usuarios });
         }
 
 

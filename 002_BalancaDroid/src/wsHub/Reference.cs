@@ -14,11 +14,55 @@ namespace Balanca.Droid.wsHub
     [WebServiceBinding(Name = "WS_DratevikHubSoap", Namespace = "http://tempuri.org/")]
     public partial class WS_DratevikHub : SoapHttpClientProtocol
     {
+        private SendOrPostCallback RegistraDispositivoOperationCompleted;
+        private SendOrPostCallback GetUsuariosOperationCompleted;
         private SendOrPostCallback ZipSyncOperationCompleted;
         private SendOrPostCallback SyncZipOperationCompleted;
 
+        public event RegistraDispositivoCompletedEventHandler RegistraDispositivoCompleted;
+        public event GetUsuariosCompletedEventHandler GetUsuariosCompleted;
         public event ZipSyncCompletedEventHandler ZipSyncCompleted;
         public event SyncZipCompletedEventHandler SyncZipCompleted;
+
+        [SoapDocumentMethod("http://tempuri.org/RegistraDispositivo", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+        public RegistroHUB RegistraDispositivo(string nomeDispositivo, int cdEmpresa)
+        {
+            object[] results = this.Invoke("RegistraDispositivo", new object[] { nomeDispositivo, cdEmpresa });
+            return (RegistroHUB)results[0];
+        }
+
+        public void RegistraDispositivoAsync(string nomeDispositivo, int cdEmpresa)
+        {
+            if (this.RegistraDispositivoOperationCompleted == null)
+                this.RegistraDispositivoOperationCompleted = new SendOrPostCallback(this.OnRegistraDispositivoOperationCompleted);
+            this.InvokeAsync("RegistraDispositivo", new object[] { nomeDispositivo, cdEmpresa }, this.RegistraDispositivoOperationCompleted, null);
+        }
+
+        private void OnRegistraDispositivoOperationCompleted(object arg)
+        {
+            InvokeCompletedEventArgs invokeArgs = (InvokeCompletedEventArgs)arg;
+            this.RegistraDispositivoCompleted?.Invoke(this, new RegistraDispositivoCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/GetUsuarios", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+        public Usuario[] GetUsuarios(RegistroHUB dados)
+        {
+            object[] results = this.Invoke("GetUsuarios", new object[] { dados });
+            return (Usuario[])results[0];
+        }
+
+        public void GetUsuariosAsync(RegistroHUB dados)
+        {
+            if (this.GetUsuariosOperationCompleted == null)
+                this.GetUsuariosOperationCompleted = new SendOrPostCallback(this.OnGetUsuariosOperationCompleted);
+            this.InvokeAsync("GetUsuarios", new object[] { dados }, this.GetUsuariosOperationCompleted, null);
+        }
+
+        private void OnGetUsuariosOperationCompleted(object arg)
+        {
+            InvokeCompletedEventArgs invokeArgs = (InvokeCompletedEventArgs)arg;
+            this.GetUsuariosCompleted?.Invoke(this, new GetUsuariosCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+        }
 
         [SoapDocumentMethod("http://tempuri.org/ZipSync", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
         [return: XmlElement(DataType = "base64Binary")]
@@ -58,6 +102,48 @@ namespace Balanca.Droid.wsHub
         {
             InvokeCompletedEventArgs invokeArgs = (InvokeCompletedEventArgs)arg;
             this.SyncZipCompleted?.Invoke(this, new SyncZipCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+        }
+    }
+
+    public delegate void RegistraDispositivoCompletedEventHandler(object sender, RegistraDispositivoCompletedEventArgs e);
+
+    public partial class RegistraDispositivoCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        private object[] results;
+
+        internal RegistraDispositivoCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
+
+        public RegistroHUB Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return (RegistroHUB)this.results[0];
+            }
+        }
+    }
+
+    public delegate void GetUsuariosCompletedEventHandler(object sender, GetUsuariosCompletedEventArgs e);
+
+    public partial class GetUsuariosCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        private object[] results;
+
+        internal GetUsuariosCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState) : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
+
+        public Usuario[] Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return (Usuario[])this.results[0];
+            }
         }
     }
 
