@@ -1,6 +1,10 @@
+using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Balanca.Tests
@@ -90,6 +94,40 @@ namespace Balanca.Tests
 
 				hub.Stop();
 				Assert.Contains("[alert] Erro: Erro de conexão com o servidor", phone.Run("tap Baixar dados", "wait 1")[2]);
+			}
+		}
+
+		[Fact]
+		public void CancelledDownloadIgnoresTheHubsLateAnswer()
+		{
+			var slowHub = new TcpListener(IPAddress.Loopback, 0);
+			slowHub.Start();
+			DropEachCallLater(slowHub);
+			string server = $"<string name=\"serverURL\">http://127.0.0.1:{((IPEndPoint)slowHub.LocalEndpoint).Port}/WS_DratevikHub.asmx?wsdl</string>";
+			using (var phone = new Phone("<string name=\"FRIST_LAUNCH\">false</string>" + server + Phone.KeptSession))
+			{
+				string[] shown = phone.Run("tap Baixar dados", "tap Cancelar", "wait 8");
+				Assert.Contains("[dialog] Baixando: Baixando os últimos dados... [Cancelar]", shown[1]);
+				Assert.DoesNotContain("[dialog]", shown[2]);
+				Assert.DoesNotContain("[alert]", shown[3]);
+			}
+			slowHub.Stop();
+		}
+
+		/// <summary>Takes each call and drops it six seconds later, without an answer.</summary>
+		static async void DropEachCallLater(TcpListener hub)
+		{
+			try
+			{
+				while (true)
+				{
+					TcpClient call = await hub.AcceptTcpClientAsync();
+					_ = Task.Delay(6000).ContinueWith(t => call.Close());
+				}
+			}
+			catch (Exception)
+			{
+				// The listener has stopped.
 			}
 		}
 

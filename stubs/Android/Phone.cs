@@ -27,7 +27,6 @@ public static class Phone
 	static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
 	static readonly Dictionary<VisualElement, IVisualElementRenderer> renderers = new Dictionary<VisualElement, IVisualElementRenderer>();
 	static readonly List<AlertArguments> alerts = new List<AlertArguments>();
-	static readonly List<VisualElement> shown = new List<VisualElement>();
 	static Assembly appAssembly;
 	static Thread uiThread;
 	static int pending;
@@ -173,6 +172,7 @@ public static class Phone
 
 	static void Print()
 	{
+		Render();
 		int entries = 0, switches = 0;
 		foreach (Element element in Visible())
 		{
@@ -209,7 +209,7 @@ public static class Phone
 					break;
 			}
 		}
-		foreach (var dialog in ProgressDialog.Showing)
+		foreach (var dialog in ProgressDialog.Showing.ToArray())
 			Console.WriteLine($"[dialog] {dialog.Title}: {dialog.Message}" + (dialog.ButtonText == null ? "" : $" [{dialog.ButtonText}]"));
 		foreach (var alert in alerts)
 			Console.WriteLine($"[alert] {alert.Title}: {alert.Message}" + (alert.Accept == null ? "" : $" [{alert.Accept}]") + $" [{alert.Cancel}]");
