@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 
@@ -30,6 +31,9 @@ namespace Balanca.Tests
 
 		/// <summary>The commands that register a new phone with this hub, from the welcome page.</summary>
 		public string[] Registration => new[] { "tap Configurar >>", "type 0 " + Url, "type 1 Balanca 01", "type 2 262", "tap Salvar", "wait 3" };
+
+		/// <summary>The same, then ana's login with her session kept, which ends on the main page.</summary>
+		public string[] RegistrationAndLogin => Registration.Concat(new[] { "tap OK", "type 0 ana", "type 1 1234", "tap ENTRAR", "wait 2" }).ToArray();
 
 		public void Stop()
 		{

@@ -85,7 +85,7 @@ namespace Balanca.Tests
 			using (var hub = new Hub())
 			using (var phone = new Phone())
 			{
-				phone.Run(hub.Registration.Concat(new[] { "tap OK", "type 0 ana", "type 1 1234", "tap ENTRAR", "wait 2" }).ToArray());
+				phone.Run(hub.RegistrationAndLogin);
 				string shown = phone.Run("tap Baixar dados", "wait 2")[2];
 				Assert.Contains("[alert] Balança: Dados baixados com sucesso", shown);
 				Assert.Contains("Último download: ", shown);
@@ -137,7 +137,7 @@ namespace Balanca.Tests
 			using (var hub = new Hub())
 			using (var phone = new Phone())
 			{
-				phone.Run(hub.Registration.Concat(new[] { "tap OK", "type 0 ana", "type 1 1234", "tap ENTRAR", "wait 2" }).ToArray());
+				phone.Run(hub.RegistrationAndLogin);
 				string exported = Path.Combine(phone.Folder, "sdcard", "Balança", "exported");
 				File.WriteAllText(Path.Combine(exported, "a.zip"), "relatório a");
 				File.WriteAllText(Path.Combine(exported, "b.zip"), "relatório b");
