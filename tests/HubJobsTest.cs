@@ -37,11 +37,13 @@ namespace Balanca.Tests
 			using (var phone = new Phone())
 			{
 				string[] shown = phone.Run("tap Configurar >>", "type 0 " + hub.Url, "tap Salvar", "type 1 Balanca 01", "type 2 999", "tap Salvar", "wait 2",
-					"tap OK", "type 0 http://", "type 2 262", "tap Salvar", "tap OK", "type 0 http://127.0.0.1:9", "tap Salvar", "wait 1");
+					"tap OK", "type 0 http://", "type 2 262", "tap Salvar", "tap OK", "type 0 http://127.0.0.1:9", "tap Salvar", "wait 1",
+					"tap OK", "type 2 1.5", "tap Salvar");
 				Assert.Contains("[entry 1] Nome deste aparelho:  (focused)", shown[3]);
 				Assert.Contains("[alert] Erro: Erro de configuração", shown[7]);
 				Assert.Contains("[alert] Erro: Endereço do servidor inválido", shown[11]);
 				Assert.Contains("[alert] Erro: Erro de conexão com o servidor", shown[15]);
+				Assert.Contains("[alert] Erro: Erro de configuração", shown[18]);
 				Assert.False(Directory.Exists(Path.Combine(hub.Company, "dispositivos")));
 			}
 		}

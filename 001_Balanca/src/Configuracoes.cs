@@ -182,29 +182,27 @@ namespace Balanca
             DependencyServices.iDialog dialogRef = DependencyService.Get<DependencyServices.iDialog>();
             iPreferenciasLocais preferenciasLocais = DependencyService.Get<iPreferenciasLocais>();
             
-            // Parsing happens outside the try, so a non-numeric company code throws here without
-            // restoring the URL or showing an alert.
-            int iCdEmpresa = Int32.Parse(codEmpresa);
-
-
             try
             {
                 Device.BeginInvokeOnMainThread(() => { dialogRef.showMessage(); });
+                int iCdEmpresa = Int32.Parse(codEmpresa);
                 wsReference.configureDevice(nomeDispositivo, iCdEmpresa);
             }
             catch(Exception exce)
             {
-                // Restores the URL on any failure, but only a FormatException shows an alert;
-                // other errors just close the progress dialog.
+                // Restores the URL on any failure; a malformed URL gets its own alert, any other
+                // error the configuration one.
                 Constantes.SERVER_URL_VALUE = oldServerValue;
                 Device.BeginInvokeOnMainThread(() => {
                     dialogRef.hideMessage();
                 });
                 
-                if (exce is FormatException)
+                if (exce is UriFormatException)
                 {
                     DisplayAlert(AppResources.error, AppResources.invalid_url, AppResources.ok);
                 }                 
+                else
+                    DisplayAlert(AppResources.error, AppResources.config_Error, AppResources.ok);
                 
             }
         }
