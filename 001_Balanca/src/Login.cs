@@ -156,6 +156,7 @@ namespace Balanca
 
 				if(usuarios.Count == 0){
 					await DisplayAlert(AppResources.appName, AppResources.noLocalUserDatabase, AppResources.ok);
+					return;
 				}
 
 				foreach (var usuario in usuarios) {
