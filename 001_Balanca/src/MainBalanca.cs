@@ -112,8 +112,8 @@ namespace Balanca
                 Device.BeginInvokeOnMainThread(() => {
                     // The guard keeps the counter from ever going past the total, for example 4/3
                     // after the last file.
-                    if(qArquivosEnviados <= qArquivosTotais)
-                        dialogRef.changeMessage(AppResources.sendingFiles + qArquivosEnviados + "/" + qArquivosTotais);
+                    if(qArquivosEnviados <= qArquivosTotaisOperacao)
+                        dialogRef.changeMessage(AppResources.sendingFiles + qArquivosEnviados + "/" + qArquivosTotaisOperacao);
                 });
             };
             fileController.onErroOperacaoUpload += (sender, e) => {
