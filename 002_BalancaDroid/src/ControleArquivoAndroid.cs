@@ -234,10 +234,12 @@ namespace Balanca.Droid
 
         private byte[] getBytesFromArquivo(string arquivo)
         {
-            FileStream fileStream = new FileStream(arquivo, FileMode.Open, FileAccess.Read);
-            MemoryStream memoryStream = new MemoryStream();
-            fileStream.CopyTo(memoryStream);
-            return memoryStream.ToArray();
+            using (FileStream fileStream = new FileStream(arquivo, FileMode.Open, FileAccess.Read))
+            {
+                MemoryStream memoryStream = new MemoryStream();
+                fileStream.CopyTo(memoryStream);
+                return memoryStream.ToArray();
+            }
         }
 
 
