@@ -61,7 +61,7 @@ namespace Balanca.Droid
 
         public void hideMessage()
         {
-            pd.Hide();
+            pd.Dismiss();
         }
 
 

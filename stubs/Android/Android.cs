@@ -230,6 +230,7 @@ namespace Android.App
 
 		public void Show() { lock (Showing) if (!Showing.Contains(this)) Showing.Add(this); }
 		public void Hide() { lock (Showing) Showing.Remove(this); }
+		public void Dismiss() { Hide(); }
 
 		public static ProgressDialog Show(Android.Content.Context context, string title, string message, bool indeterminate, bool cancelable)
 		{
