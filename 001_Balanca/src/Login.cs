@@ -55,8 +55,8 @@ namespace Balanca
 			Task.Run (() => {
 				var prefs = (DependencyService.Get<iPreferenciasLocais> ());
 
-				var imagePath = prefs.obtemPreferencia ("URL_IMAGE", "");
-				var lastLogged = prefs.obtemPreferencia ("USERNAME", "");
+				var imagePath = prefs.obtemPreferencia (Constantes.URL_IMAGE, "");
+				var lastLogged = prefs.obtemPreferencia (Constantes.USERNAME, "");
 
 				ImageSource source = String.IsNullOrEmpty(imagePath) ? "logo_dratevik" : ImageSource.FromFile (imagePath);
 
@@ -164,16 +164,16 @@ namespace Balanca
 					{
 
 						if(saveLoginData.IsToggled){
-							prefs.salvaPreferencia ("KEEP_SESSION", "TRUE");
+							prefs.salvaPreferencia (Constantes.KEEP_SESSION, "TRUE");
 						}
 						else 
 						{
-							prefs.salvaPreferencia ("KEEP_SESSION", "");
+							prefs.salvaPreferencia (Constantes.KEEP_SESSION, "");
 						}
 
-						prefs.salvaPreferencia ("USERNAME", usuario.dcrLogin);
-						prefs.salvaPreferencia ("CD_USUARIO", usuario.cdUsuario+"");
-						prefs.salvaPreferencia ("DSC_USUARIO", usuario.dcrUsuario);
+						prefs.salvaPreferencia (Constantes.USERNAME, usuario.dcrLogin);
+						prefs.salvaPreferencia (Constantes.CD_USUARIO, usuario.cdUsuario+"");
+						prefs.salvaPreferencia (Constantes.DSC_USUARIO, usuario.dcrUsuario);
 						app.goToHome();
 						return;
 					}

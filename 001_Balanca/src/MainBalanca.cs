@@ -91,8 +91,8 @@ namespace Balanca
             Task.Run(() => {
                 // Preferences are read off the UI thread, and the labels are only updated inside
                 // BeginInvokeOnMainThread.
-                var ultimoDownload = gerenciadorPreferencias.obtemPreferencia("ultimaDataBaixada", "");
-                var dcrUsuario = gerenciadorPreferencias.obtemPreferencia("DSC_USUARIO", "");
+                var ultimoDownload = gerenciadorPreferencias.obtemPreferencia(Constantes.DATA_LAST_DOWNLOAD, "");
+                var dcrUsuario = gerenciadorPreferencias.obtemPreferencia(Constantes.DSC_USUARIO, "");
 
                 Device.BeginInvokeOnMainThread(() => {
                     // The saved date is a string, so the :g format has no effect on it; it is
@@ -167,7 +167,7 @@ namespace Balanca
                 });
                 // The date is saved in the same :g text that is later read back into
                 // lastDownloaded.
-                gerenciadorPreferencias.salvaPreferencia("ultimaDataBaixada", $"{DateTime.Now:g}");
+                gerenciadorPreferencias.salvaPreferencia(Constantes.DATA_LAST_DOWNLOAD, $"{DateTime.Now:g}");
             };
             // The cancel handler is stored once, so the download dialog is handed the same
             // delegate on every click.
@@ -242,7 +242,7 @@ namespace Balanca
             var answer = await DisplayAlert(AppResources.sair, AppResources.checkExit, AppResources.yes, AppResources.no);
             if(answer)
             {
-                DependencyService.Get<iPreferenciasLocais>().salvaPreferencia("KEEP_SESSION", "");
+                DependencyService.Get<iPreferenciasLocais>().salvaPreferencia(Constantes.KEEP_SESSION, "");
                 app.gotoLogin();
             }
         }
@@ -259,7 +259,7 @@ namespace Balanca
         {
             var preferencias = DependencyService.Get<iPreferenciasLocais>();
             // The URL goes into the shared Constantes field, which other code reads.
-            await Task.Run(() => { Constantes.SERVER_URL_VALUE = preferencias.obtemPreferencia("serverURL", ""); });
+            await Task.Run(() => { Constantes.SERVER_URL_VALUE = preferencias.obtemPreferencia(Constantes.SERVER_URL, ""); });
 
             if(String.IsNullOrEmpty(Constantes.SERVER_URL_VALUE))
             {

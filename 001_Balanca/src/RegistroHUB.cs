@@ -19,9 +19,9 @@ namespace Balanca
             var gerenciadorPreferencias = Xamarin.Forms.DependencyService.Get<iPreferenciasLocais>();
 
             RegistroHUB reg = new RegistroHUB {
-                deviceSerial = gerenciadorPreferencias.obtemPreferencia("DEV_SERIAL_IMEI", ""),
-                deviceID = gerenciadorPreferencias.obtemPreferencia("DEV_USER_ID", ""),
-                cdEmpresa = Int32.Parse(gerenciadorPreferencias.obtemPreferencia("CD_EMPR", "262"))
+                deviceSerial = gerenciadorPreferencias.obtemPreferencia(Constantes.DEVICE_SERIAL, ""),
+                deviceID = gerenciadorPreferencias.obtemPreferencia(Constantes.DEVICE_ID, ""),
+                cdEmpresa = Int32.Parse(gerenciadorPreferencias.obtemPreferencia(Constantes.COD_EMPRESA, "262"))
             };
 
             return reg;

@@ -282,7 +282,7 @@ namespace Balanca.Droid
                 xmlSerializer.Serialize(xmlStream, usuarios);
                 xmlStream.Position = 0;
                 xmlDoc.Load(xmlStream);
-                xmlDoc.Save(System.IO.Path.Combine(pasta, "users.dat"));
+                xmlDoc.Save(System.IO.Path.Combine(pasta, Constantes.FILE_USERS));
                 xmlStream.Close();
             }
         }
@@ -292,7 +292,7 @@ namespace Balanca.Droid
         {
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
-            xmlDoc.Load(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "users.dat"));
+            xmlDoc.Load(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Constantes.FILE_USERS));
             List<Usuario> lUsuarios;
 
             using (System.IO.StringReader textReader = new System.IO.StringReader(xmlDoc.InnerXml))
