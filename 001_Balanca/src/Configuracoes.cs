@@ -46,7 +46,7 @@ namespace Balanca
             codEmpresaInput = new Entry { Placeholder = AppResources.hintCod, Keyboard = Keyboard.Numeric, Text = pLocais.obtemPreferencia(Constantes.COD_EMPRESA, "") };
 
             // Buttons
-            ButtonRelatorioOperation downloadDataButton = new ButtonRelatorioOperation(TipoBotao.Download) { Text = AppResources.save, TextColor = Constantes.AZUL , HeightRequest = 50};
+            ButtonRelatorioOperation saveButton = new ButtonRelatorioOperation(TipoBotao.Download) { Text = AppResources.save, TextColor = Constantes.AZUL , HeightRequest = 50};
             
             serverPathInput.Completed+= delegate { deviceNameInput.Focus(); };
             deviceNameInput.Completed+= delegate { codEmpresaInput.Focus(); };
@@ -57,7 +57,7 @@ namespace Balanca
             wsReference.onRegistroCompleted += registroHubSucedido;
             wsReference.onConfigurationSucceded += registroSucesso;
 
-            downloadDataButton.Clicked += salva;
+            saveButton.Clicked += salva;
 
             Content = new StackLayout
             {
@@ -70,7 +70,7 @@ namespace Balanca
                     deviceNameInput,
                     new Label { Text = AppResources.cdEmpresa },
                     codEmpresaInput,
-                    downloadDataButton
+                    saveButton
                 }
             };
         }

@@ -15,7 +15,7 @@ namespace Balanca
 		ILoginManager app;
 
 		Switch saveLoginData;
-		private string oberHashSenha(String pass)
+		private string obtemHashSenha(String pass)
 		{
 			return (DependencyService.Get<iHash>()).generateMD5 (pass.Trim ());
 		}
@@ -160,7 +160,7 @@ namespace Balanca
 				}
 
 				foreach (var usuario in usuarios) {
-					if (usuario.dcrLogin.ToUpper().Equals(eLogin.Text.ToUpper()) && usuario.dcrSenha.Equals(oberHashSenha(eSenha.Text)))
+					if (usuario.dcrLogin.ToUpper().Equals(eLogin.Text.ToUpper()) && usuario.dcrSenha.Equals(obtemHashSenha(eSenha.Text)))
 					{
 
 						if(saveLoginData.IsToggled){

@@ -45,7 +45,7 @@ namespace Balanca
             fileController = DependencyService.Get<iControleArquivo>(DependencyFetchTarget.NewInstance);
             dialogRef = DependencyService.Get<iDialog>();
             gerenciadorPreferencias = DependencyService.Get<iPreferenciasLocais>();
-            iWS _wsPedido = DependencyService.Get<iWS>(DependencyFetchTarget.NewInstance);
+            iWS wsReference = DependencyService.Get<iWS>(DependencyFetchTarget.NewInstance);
 
             var btnDownload = new ButtonRelatorioOperation(TipoBotao.Download) {
                 Text = AppResources.getData,
@@ -70,7 +70,7 @@ namespace Balanca
             Label versao = new Label() {
                 VerticalOptions = LayoutOptions.EndAndExpand, HorizontalOptions = LayoutOptions.StartAndExpand,
                 TextColor = Color.Gray,
-                Text = AppResources.version + " " + _wsPedido.getApkVersion(true)
+                Text = AppResources.version + " " + wsReference.getApkVersion(true)
             };
 
             userNameLabel = new Label() { HorizontalOptions = LayoutOptions.CenterAndExpand, TextColor = Color.Gray };
