@@ -65,7 +65,7 @@ namespace Balanca
         public ListView menuItens { get; set; }
         public SidePage():base()
         {
-            Icon = (FileImageSource)"ic_menu_white_36dp";
+            Icon = "ic_menu_white_36dp";
             Title = AppResources.appName;
             BackgroundColor = Color.FromHex("4f4f4f");
 

@@ -17,7 +17,7 @@ namespace Balanca
 		Switch saveLoginData;
 		private string obtemHashSenha(String pass)
 		{
-			return (DependencyService.Get<iHash>()).generateMD5 (pass.Trim ());
+			return DependencyService.Get<iHash>().generateMD5 (pass.Trim ());
 		}
 		public Login()
 		{
@@ -53,7 +53,7 @@ namespace Balanca
 			Task.Run (App.getTaskConnection (changeLabelNetworkStatus));
 
 			Task.Run (() => {
-				var prefs = (DependencyService.Get<iPreferenciasLocais> ());
+				var prefs = DependencyService.Get<iPreferenciasLocais> ();
 
 				var imagePath = prefs.obtemPreferencia (Constantes.URL_IMAGE, "");
 				var lastLogged = prefs.obtemPreferencia (Constantes.USERNAME, "");
@@ -149,10 +149,10 @@ namespace Balanca
 		async void logar(object sender, EventArgs e)
 		{
 			try{
-				var ctrl = (DependencyService.Get<iControleArquivo>());
-				var prefs = (DependencyService.Get<iPreferenciasLocais> ());
+				var ctrl = DependencyService.Get<iControleArquivo>();
+				var prefs = DependencyService.Get<iPreferenciasLocais> ();
 
-				List<Usuario> usuarios = await Task.FromResult(ctrl.obtemUsuariosDeArquivo());
+				List<Usuario> usuarios = ctrl.obtemUsuariosDeArquivo();
 
 				if(usuarios.Count == 0){
 					await DisplayAlert(AppResources.appName, AppResources.noLocalUserDatabase, AppResources.ok);

@@ -78,7 +78,7 @@ namespace Balanca
             ToolbarItems.Add(new ToolbarItem(AppResources.sair, "", () => {}, ToolbarItemOrder.Secondary) 
                         { Priority = 0 });
 
-            ((ToolbarItem)ToolbarItems[0]).Clicked += confirmaSaida;
+            ToolbarItems[0].Clicked += confirmaSaida;
 
             // servico de verificação se existem arquivos a serem enviadas
             iniciaServicoVerificacaoArquivo(fileController);

@@ -153,7 +153,7 @@ namespace Balanca.Droid
                 MediaScannerConnection.ScanFile(Android.App.Application.Context, new[] { dstPath }, null, null);
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (onErroOperacaoDownload != null)
                 {

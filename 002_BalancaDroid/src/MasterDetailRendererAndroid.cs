@@ -17,7 +17,6 @@ namespace Balanca.Droid {
 
 		public override void AddView(Android.Views.View child) {
 			if (firstDone) {
-				HomeMaster model = (HomeMaster)Element;
 				var layoutParams = (DrawerLayout.LayoutParams)child.LayoutParameters;
 				layoutParams.Width = Resources.DisplayMetrics.WidthPixels / 3;
 				base.AddView(child, layoutParams);
