@@ -26,13 +26,13 @@ namespace Balanca
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				PlaceholderColor = Color.White,
 				TextColor = Color.White,
-				BackgroundColor = Xamarin.Forms.Color.FromRgba(255, 255, 255, 0.15),
+				BackgroundColor = Color.FromRgba(255, 255, 255, 0.15),
 			};
 			eSenha = new Entry {
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				IsPassword = true,
 				TextColor = Color.White,
-				BackgroundColor = Xamarin.Forms.Color.FromRgba(255, 255, 255, 0.15),
+				BackgroundColor = Color.FromRgba(255, 255, 255, 0.15),
 			};
 			eLogin.Completed += (object sender, EventArgs args) => 
 			{

@@ -98,7 +98,7 @@ namespace Balanca
                     // The saved date is a string, so the :g format has no effect on it; it is
                     // shown exactly as it was stored.
                     lastDownloaded.Text = string.IsNullOrEmpty(ultimoDownload) ? AppResources.notDownloadedYet : AppResources.lastDownloaded + " " + $"{ultimoDownload:g}";
-                    userNameLabel.Text = !string.IsNullOrEmpty(dcrUsuario) ? AppResources.hello + " " + $"{dcrUsuario}" : "";
+                    userNameLabel.Text = !string.IsNullOrEmpty(dcrUsuario) ? AppResources.hello + " " + dcrUsuario : "";
 
                 });
             });

@@ -16,7 +16,7 @@ namespace Balanca
         /// </summary>
         public static RegistroHUB createFromPreferenciasLocais()
         {
-            var gerenciadorPreferencias = Xamarin.Forms.DependencyService.Get<iPreferenciasLocais>();
+            var gerenciadorPreferencias = DependencyService.Get<iPreferenciasLocais>();
 
             RegistroHUB reg = new RegistroHUB {
                 deviceSerial = gerenciadorPreferencias.obtemPreferencia(Constantes.DEVICE_SERIAL, ""),
